@@ -12,12 +12,15 @@ public class AudioManager : MonoBehaviour
 
     [SerializeField] private AudioSource musicSource;
 
+    private float sfxVolume = 1f;
+
     private void Awake()
     {
         if (Instance == null)
         {
             Instance = this;
             CreatePool();
+            PlayMusic(SoundType.Music);
 
             DontDestroyOnLoad(gameObject);
         }
@@ -68,7 +71,7 @@ public class AudioManager : MonoBehaviour
         var source = customSource ?? Instance.GetSource();
         source.outputAudioMixerGroup = e.mixer;
         source.spatialBlend = e.spatialBlend;
-        source.volume = e.volume * volume;
+        source.volume = e.volume * volume * Instance.sfxVolume;
         source.pitch = e.randomPitch
             ? Random.Range(e.pitchMin, e.pitchMax)
             : 1f;
@@ -107,6 +110,15 @@ public class AudioManager : MonoBehaviour
     {
         if (musicSource != null)
             musicSource.volume = value;
+    }
+
+    /// <summary>
+    /// Изменить громкость звуковых эффектов (Play).
+    /// </summary>
+    /// <param name="value">1 - максимальная громкость, 0 - выключить звуки.</param>
+    public void SetSFXVolume(float value)
+    {
+        sfxVolume = value;
     }
     #endregion
 

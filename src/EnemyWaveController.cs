@@ -42,6 +42,14 @@ public class EnemyWaveController : MonoBehaviour
 
         if (spawner != null)
             spawner.OnWaveCleared += HandleWaveCleared;
+
+        // Камера стоит, пока идёт бой в зоне
+        SideScrollCamera sideCamera = FindFirstObjectByType<SideScrollCamera>();
+        if (sideCamera != null)
+        {
+            OnWaveTriggered += () => sideCamera.SetDeadZone(true);
+            OnAllWavesCompleted += () => sideCamera.SetDeadZone(false);
+        }
     }
 
     private void OnDestroy()

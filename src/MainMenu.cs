@@ -72,6 +72,8 @@ public class MainMenu : MonoBehaviour
 
     public void OnSFXVolumeChanged(float value)
     {
+        if (AudioManager.Instance != null)
+            AudioManager.Instance.SetSFXVolume(value);
     }
 
     private void LoadVolumeSettings()
@@ -87,7 +89,10 @@ public class MainMenu : MonoBehaviour
         if (sfxVolumeSlider != null) sfxVolumeSlider.value = sfx;
 
         if (AudioManager.Instance != null)
+        {
             AudioManager.Instance.SetMusicVolume(music);
+            AudioManager.Instance.SetSFXVolume(sfx);
+        }
     }
 
     private void SaveVolumeSettings()

@@ -53,7 +53,7 @@ public class PlayerCombat : MonoBehaviour
     {
         inputActions = new InputSystem_Actions();
         playerBody   = GetComponent<PlayerBody>();
-        playerVisual = GetComponent<PlayerVisual>();
+        playerVisual = GetComponentInChildren<PlayerVisual>();
         rejection    = GetComponent<ModuleRejection>();
         rb           = GetComponent<Rigidbody>();
         playerBody.OnArmChanged += HandleArmChanged;

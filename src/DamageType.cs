@@ -1,0 +1,8 @@
+public enum DamageType
+{
+    ARM,
+    LEG,
+    ENEMY,
+    SWORD,
+    OCTOPUS
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IDamageable
+{
+    bool IsAlive { get; }
+    void TakeDamage(float damage, Vector3 knockbackDir, DamageType type);
+}

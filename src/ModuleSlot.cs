@@ -1,0 +1,5 @@
+public enum ModuleSlot
+{
+    Arm,
+    Leg
+}

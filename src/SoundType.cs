@@ -1,0 +1,8 @@
+// Индекс звука в SoundsSO.sounds
+public enum SoundType
+{
+    Music,
+    ArmAttack,
+    Death,
+    Revive
+}
