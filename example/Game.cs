@@ -12,11 +12,13 @@ public class Game
 {
     readonly TextWriter output;
 
+    public GameAssets Assets { get; } = new GameAssets();
+
     public Game(TextWriter output = null)
     {
         this.output = output ?? Console.Out;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-        GameScenes.Register(new GameAssets());
+        GameScenes.Register(Assets);
         SceneManager.LoadScene(0);
         Engine.Frame();
         Engine.Frame();
@@ -110,7 +112,7 @@ public class Game
             case Renderer r:
                 var block = new MaterialPropertyBlock();
                 r.GetPropertyBlock(block);
-                return "tint " + (block.isEmpty ? (r as SpriteRenderer)?.color ?? Color.white : block.GetColor("_Color"));
+                return (r is SpriteRenderer sr && sr.sprite != null ? sr.sprite.name + " " : "") + "tint " + (block.isEmpty ? (r as SpriteRenderer)?.color ?? Color.white : block.GetColor("_Color"));
             default: return null;
         }
     }

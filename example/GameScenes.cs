@@ -129,7 +129,7 @@ public static class GameScenes
         var player = Obj("Player");
         player.tag = "Player";
         player.layer = GameAssets.PlayerLayer;
-        Box(player, new Vector3(0.8f, 1.8f, 0.8f));
+        Box(player, new Vector3(0.8f, 2f, 0.8f));
         player.AddComponent<Rigidbody>();
         player.AddComponent<Health>();
 
@@ -172,7 +172,7 @@ public static class GameScenes
         var player = Obj("Player");
         player.tag = "Player";
         player.layer = GameAssets.PlayerLayer;
-        Box(player, new Vector3(0.8f, 1.8f, 0.8f));
+        Box(player, new Vector3(0.8f, 2f, 0.8f));
         player.AddComponent<Rigidbody>();
         player.AddComponent<PlayerController>();
 

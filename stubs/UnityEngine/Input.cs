@@ -10,13 +10,22 @@ namespace UnityEngine.InputSystem
 
     public class ButtonControl
     {
-        bool wasPressed;
+        bool down, pressEvent;
 
-        // Set by the host between frames.
-        public bool isPressed { get; set; }
-        public bool wasPressedThisFrame => isPressed && !wasPressed;
+        // Set by the host between frames; a press lasts until the end of the next frame.
+        public bool isPressed
+        {
+            get => down;
+            set
+            {
+                if (value && !down) pressEvent = true;
+                down = value;
+            }
+        }
 
-        internal void EndFrame() => wasPressed = isPressed;
+        public bool wasPressedThisFrame => pressEvent;
+
+        internal void EndFrame() => pressEvent = false;
     }
 
     public abstract class InputDevice

@@ -105,7 +105,7 @@ namespace UnityEngine
             info.Properties.Clear();
             for (var t = info.Type; t != null && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized)
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && (f.Attributes & FieldAttributes.NotSerialized) == 0)
                     {
                         var field = f;
                         var property = info.CreateJsonPropertyInfo(field.FieldType, field.Name);

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -47,4 +50,26 @@ public abstract class GameTest : IDisposable
 
     // Main menu → Play → MainScene, past the first attack cooldown.
     protected void Play() => Run("click Play", "wait 20");
+
+    protected static GameObject Player => GameObject.FindWithTag("Player");
+    protected static T Of<T>() => Player.GetComponent<T>();
+
+    // The scene's object named so, active or not.
+    protected static GameObject Named(string name) =>
+        SceneManager.GetActiveScene().GetRootGameObjects().SelectMany(r => r.GetComponentsInChildren<Transform>(true))
+            .Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+
+    // An enemy made as EnemySpawner makes it, standing at x, z.
+    protected static EnemyAI Spawn(EnemyData data, float x, float z = 0f)
+    {
+        var enemy = UnityEngine.Object.Instantiate(data.prefab, new Vector3(x, 0f, z), Quaternion.identity).GetComponent<EnemyAI>();
+        enemy.Init(data);
+        return enemy;
+    }
+
+    // A private field of the game's own state.
+    protected static T Field<T>(object target, string name) =>
+        (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+
+    protected int Count(string text) => Log.ToString().Split(text).Length - 1;
 }
