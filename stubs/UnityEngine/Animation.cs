@@ -44,7 +44,6 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController;
 
         public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
 

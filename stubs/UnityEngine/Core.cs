@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum FindObjectsSortMode { None, InstanceID }
+    public enum FindObjectsSortMode { None }
 
     public class Object
     {
@@ -25,7 +25,6 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
         public static void DontDestroyOnLoad(Object target) => Engine.DontDestroyOnLoad(target);
 
-        public static T Instantiate<T>(T original) where T : Object => Engine.Instantiate(original, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.Instantiate(original, parent, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             Engine.Instantiate(original, null, (position, rotation));
@@ -56,7 +55,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
 
@@ -122,7 +120,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag => gameObject.tag;
 
         public bool CompareTag(string t) => gameObject.CompareTag(t);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
@@ -148,7 +145,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -165,7 +161,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine) => coroutines.Remove(routine);
-        public void StopAllCoroutines() => coroutines.Clear();
         public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
     }
 
@@ -198,8 +193,6 @@ namespace UnityEngine
 
         public Vector3 forward => rotation * Vector3.forward;
         public int childCount => children.Count;
-
-        public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {

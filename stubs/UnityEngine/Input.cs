@@ -81,7 +81,6 @@ namespace UnityEngine.InputSystem
         readonly List<Dictionary<string, ButtonControl>> composites = new List<Dictionary<string, ButtonControl>>();
 
         public string name { get; }
-        public InputActionType type { get; }
         public bool enabled => enabledActions.Contains(this);
 
         public event Action<CallbackContext> started;
@@ -90,7 +89,6 @@ namespace UnityEngine.InputSystem
         public InputAction(string name = null, InputActionType type = InputActionType.Value, string binding = null)
         {
             this.name = name;
-            this.type = type;
             if (binding != null) buttons.Add(Resolve(binding));
         }
 
@@ -123,7 +121,6 @@ namespace UnityEngine.InputSystem
                 v += new Vector2(Axis(parts, "Left", "Right"), Axis(parts, "Down", "Up"));
             v = new Vector2(Mathf.Clamp(v.x, -1f, 1f), Mathf.Clamp(v.y, -1f, 1f));
             if (v.magnitude > 1f) v = v.normalized;
-            if (typeof(TValue) == typeof(float)) return (TValue)(object)(buttons.Any(b => b.isPressed) ? 1f : 0f);
             return (TValue)(object)v;
         }
 
@@ -145,8 +142,6 @@ namespace UnityEngine.InputSystem
         public struct CallbackContext
         {
             public InputAction action;
-
-            public TValue ReadValue<TValue>() where TValue : struct => action.ReadValue<TValue>();
         }
 
         public struct CompositeSyntax

@@ -14,7 +14,6 @@ namespace UnityEngine
 
         public static float time => (float)now;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
@@ -22,7 +21,6 @@ namespace UnityEngine
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
             now += deltaTime;
         }
@@ -76,7 +74,6 @@ namespace UnityEngine
             System.IO.File.WriteAllText(File, JsonSerializer.Serialize(prefs));
         }
 
-        public static bool HasKey(string key) => Read().ContainsKey(key);
         public static string GetString(string key, string defaultValue = "") => Read().TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetString(string key, string value) => Write(key, value);
 

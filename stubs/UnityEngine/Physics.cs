@@ -14,7 +14,7 @@ namespace UnityEngine
         FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64
     }
 
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Impulse }
 
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 
@@ -24,16 +24,10 @@ namespace UnityEngine
         public Vector3 angularVelocity;
         public bool isKinematic;
         public bool freezeRotation;
-        public float mass = 1f;
         public RigidbodyConstraints constraints;
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            float scale = mode == ForceMode.Impulse ? 1f / mass
-                : mode == ForceMode.VelocityChange ? 1f
-                : mode == ForceMode.Force ? Time.fixedDeltaTime / mass : Time.fixedDeltaTime;
-            linearVelocity += force * scale;
-        }
+        // An impulse on a body of unit mass.
+        public void AddForce(Vector3 force, ForceMode mode) => linearVelocity += force;
     }
 
     public class Collider : Component
@@ -66,7 +60,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public float distance;
         public Collider collider;
     }
 
@@ -104,7 +97,7 @@ namespace UnityEngine
                     || !Slab(origin.z, d.z, min.z, max.z, ref near, ref far))
                     continue;
                 best = near;
-                hitInfo = new RaycastHit { point = origin + d * near, distance = near, collider = c };
+                hitInfo = new RaycastHit { point = origin + d * near, collider = c };
             }
             return hitInfo.collider != null;
         }
