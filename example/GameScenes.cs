@@ -124,13 +124,20 @@ public static class GameScenes
         return wave;
     }
 
-    static GameObject Player(GameAssets assets)
+    // The player's root: tag and layer Player, a box and a body.
+    static GameObject PlayerRoot()
     {
         var player = Obj("Player");
         player.tag = "Player";
         player.layer = GameAssets.PlayerLayer;
         Box(player, new Vector3(0.8f, 2f, 0.8f));
         player.AddComponent<Rigidbody>();
+        return player;
+    }
+
+    static GameObject Player(GameAssets assets)
+    {
+        var player = PlayerRoot();
         player.AddComponent<Health>();
 
         var visual = Obj("Visual", player.transform);
@@ -169,11 +176,7 @@ public static class GameScenes
         Obj("GameLogger").AddComponent<GameLogger>();
         Ground(40f);
 
-        var player = Obj("Player");
-        player.tag = "Player";
-        player.layer = GameAssets.PlayerLayer;
-        Box(player, new Vector3(0.8f, 2f, 0.8f));
-        player.AddComponent<Rigidbody>();
+        var player = PlayerRoot();
         player.AddComponent<PlayerController>();
 
         var panel = Obj("RunEndPanel").transform;
