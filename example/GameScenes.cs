@@ -96,14 +96,14 @@ public static class GameScenes
         checkpoint.AddComponent<Checkpoint>().Set("checkpointId", "checkpoint_1").Set("flagRenderer", Sprite("Flag", checkpoint.transform));
 
         var zone = Obj("WaveZone", null, ZoneX);
-        var spawner = Obj("Spawner", zone.transform).AddComponent<EnemySpawner>().Set("maxEnemiesAlive", 4);
+        var spawner = Obj("Spawner", zone.transform).AddComponent<EnemySpawner>().Set("maxEnemiesAlive", 3);
         zone.AddComponent<EnemyWaveController>()
             .Set("waveConfig", new WaveConfig
             {
                 waves = new[]
                 {
                     Wave(1, (assets.Default, 2), (assets.Cat, 1)),
-                    Wave(2, (assets.Bird, 1), (assets.Octopus, 1), (assets.RoboDog, 1))
+                    Wave(2, (assets.Bird, 1), (assets.Octopus, 1), (assets.RoboDog, 1), (assets.Default, 1))
                 }
             })
             .Set("spawner", spawner)

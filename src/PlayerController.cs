@@ -119,7 +119,7 @@ public class PlayerController : MonoBehaviour
 
         rb.linearVelocity = new Vector3(0, rb.linearVelocity.y, 0);
 
-        playerCombat.PerformLegDodge(dir);
+        playerCombat?.PerformLegDodge(dir);
         
         OnDodge?.Invoke();
     }

@@ -67,11 +67,16 @@ public class EnemyTests : GameTest
         Assert.Equal(new[] { "cat", "default", "default" }, Alive.Select(e => e.Data.enemyName).OrderBy(n => n));
         KillAll();
         Run("wait 200");
-        Assert.Equal(new[] { "bird", "octopus", "roboDog" }, Alive.Select(e => e.Data.enemyName).OrderBy(n => n));
+        var first = Alive;
+        Assert.Equal(3, first.Length); // wave 2 brings 4, at most 3 alive
         Assert.False(zone.IsCompleted);
         Run("hold d", "wait 30", "release d");
         Assert.Equal(held, camera.position.x);
 
+        KillAll();
+        Run("wait 30");
+        Assert.Equal(new[] { "bird", "default", "octopus", "roboDog" },
+            first.Concat(Alive).Select(e => e.Data.enemyName).OrderBy(n => n));
         KillAll();
         Run("wait 5");
         Assert.True(zone.IsCompleted);

@@ -92,7 +92,8 @@ public class ProgressTests : GameTest
     public void AChildOpensTheRunEndMenuAndConfirmStartsTheNextRunWithThatBody()
     {
         ReachTheEnd(Game.Assets.OctopusTentacle);
-        Run("press e");
+        Run("press q", "wait 30", "press e");
+        Assert.DoesNotContain("Exception", Log.ToString()); // the end scene's player dodges without PlayerCombat
         Assert.False(Named("RunEndPanel").activeSelf); // no child within reach at x 0
         WalkTo(18f);
         Run("press e", "wait 1");
