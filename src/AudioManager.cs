@@ -13,6 +13,7 @@ public class AudioManager : MonoBehaviour
     [SerializeField] private AudioSource musicSource;
 
     private float sfxVolume = 1f;
+    private float? musicVolume;
 
     private void Awake()
     {
@@ -97,7 +98,7 @@ public class AudioManager : MonoBehaviour
 
         Instance.musicSource.clip = clip;
         Instance.musicSource.loop = true;
-        Instance.musicSource.volume = e.volume;
+        Instance.musicSource.volume = Instance.musicVolume ?? e.volume;
         Instance.musicSource.Play();
     }
     #endregion
@@ -108,6 +109,7 @@ public class AudioManager : MonoBehaviour
     /// <param name="value">1 - максимальная громкость, 0 - выключить музыку.</param>
     public void SetMusicVolume(float value)
     {
+        musicVolume = value;
         if (musicSource != null)
             musicSource.volume = value;
     }

@@ -36,8 +36,8 @@ public class ChildNPC : MonoBehaviour
         if (Keyboard.current == null) return;
 
         float dist = Vector2.Distance(
-            new Vector2(transform.position.x, transform.position.y),
-            new Vector2(playerTransform.position.x, playerTransform.position.y)
+            new Vector2(transform.position.x, transform.position.z),
+            new Vector2(playerTransform.position.x, playerTransform.position.z)
         );
 
         if (dist <= interactRadius && Keyboard.current.eKey.wasPressedThisFrame)

@@ -28,17 +28,17 @@ public class HitFlash : MonoBehaviour
 
     private void OnEnable()
     {
-        health.OnHealthChanged += OnHealthChanged;
+        health.OnDamaged += OnDamaged;
         health.OnDeath += OnDeath;
     }
 
     private void OnDisable()
     {
-        health.OnHealthChanged -= OnHealthChanged;
+        health.OnDamaged -= OnDamaged;
         health.OnDeath -= OnDeath;
     }
 
-    private void OnHealthChanged(float current, float max)
+    private void OnDamaged(DamageType type)
     {
         if (flashCoroutine != null)
             StopCoroutine(flashCoroutine);

@@ -89,7 +89,7 @@ public class PlayerCombat : MonoBehaviour
 
     void HandleArmChanged(ModuleData module)
     {
-        if (armBehaviour != null) Destroy(armBehaviour);
+        if (armBehaviour != null) Destroy(armBehaviour.gameObject);
         if (module != null && module.attackBehaviourPrefab != null)
         {
             armBehaviour = Instantiate(module.attackBehaviourPrefab, transform);
@@ -99,7 +99,7 @@ public class PlayerCombat : MonoBehaviour
 
     void HandleLegChanged(ModuleData module)
     {
-        if (legBehaviour != null) Destroy(legBehaviour);
+        if (legBehaviour != null) Destroy(legBehaviour.gameObject);
         if (module != null && module.attackBehaviourPrefab != null)
         {
             legBehaviour = Instantiate(module.attackBehaviourPrefab, transform);
@@ -111,6 +111,7 @@ public class PlayerCombat : MonoBehaviour
 
     void OnAttackInput(InputAction.CallbackContext ctx)
     {
+        if (Time.timeScale == 0f) return; // пауза или Game Over
         float now      = Time.time;
         float cooldown = playerBody.equippedArm != null
             ? playerBody.equippedArm.attackCooldown

@@ -107,6 +107,7 @@ public class PlayerController : MonoBehaviour
 
      void OnDodgeInput(InputAction.CallbackContext ctx)
     {
+        if (Time.timeScale == 0f) return; // пауза или Game Over
         if (Time.time - lastDodgeTime < dodgeCooldown) return;
 
         lastDodgeTime  = Time.time;

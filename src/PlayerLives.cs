@@ -77,7 +77,7 @@ public class PlayerLives : MonoBehaviour
         health.RestoreToFull();
 
         // Воскрешение: reverse-анимация → возврат модулей
-        bool reviveDone = false;
+        bool reviveDone = playerVisual == null;
         playerVisual?.TriggerRevive(() => reviveDone = true);
         yield return new WaitUntil(() => reviveDone);
 

@@ -51,7 +51,10 @@ public class PlayerVisual : MonoBehaviour
         if (bodyRenderer != null && bodyRenderer.sprite == null)
             ApplyBodySprite("mannequin");
         if (PlayerController.Instance != null)
+        {
+            PlayerController.Instance.OnDodge -= OnDodge; // мог подписаться ещё в OnEnable
             PlayerController.Instance.OnDodge += OnDodge;
+        }
     }
 
     void OnEnable()

@@ -9,6 +9,8 @@ public class AudioAndLogTests : GameTest
         Assert.Contains("♪ Music (loop, volume 0.50)", Log.ToString());
         Run("click Settings", "slide SFXVolume 0.5", "slide MusicVolume 0.2", "click Back");
         Assert.Equal(0.2f, Object.FindFirstObjectByType<AudioManager>().transform.Find("Music").GetComponent<AudioSource>().volume);
+        AudioManager.PlayMusic(SoundType.Music);
+        Assert.Equal(0.2f, Object.FindFirstObjectByType<AudioManager>().transform.Find("Music").GetComponent<AudioSource>().volume);
 
         Play();
         Run("press leftButton");

@@ -62,6 +62,9 @@ public class MenuTests : GameTest
         Play();
         Run("wait 50", "press escape");
         Assert.Equal(0f, Time.timeScale);
+        Run("press leftButton", "press q");
+        Assert.DoesNotContain("Arm attack", Log.ToString());
+        Assert.DoesNotContain("Leg dodge", Log.ToString());
         Assert.Matches(@"Рука: Mannequin Arm  \(\d+% отторжения\)", Shown("EquippedArm"));
         Assert.Equal(4, Named("Inventory").transform.childCount);
 
@@ -77,6 +80,8 @@ public class MenuTests : GameTest
         Run("click Resume", "wait 1");
         Assert.Equal(1f, Time.timeScale);
         Assert.False(Named("PausePanel").activeSelf);
+        Run("press leftButton");
+        Assert.Contains("Arm attack", Log.ToString());
         Run("press escape", "press escape");
         Assert.False(Named("PausePanel").activeSelf);
     }

@@ -172,6 +172,22 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
+    public void APlayerWithoutVisualsRevivesToo()
+    {
+        Play();
+        var bare = new GameObject("Bare");
+        bare.AddComponent<Rigidbody>();
+        bare.AddComponent<Health>();
+        bare.AddComponent<PlayerController>();
+        bare.AddComponent<PlayerLives>();
+        Run("wait 1");
+        bare.GetComponent<Health>().TakeDamage(100f, Vector3.zero, DamageType.ENEMY);
+        Run("wait 170");
+        Assert.True(bare.GetComponent<PlayerController>().enabled);
+        Assert.False(EnemyCoordinator.Instance.IsPaused);
+    }
+
+    [Fact]
     public void ModulesSwapRejectionGrowsWhileWornAndAmputationRemovesForGood()
     {
         Play();
