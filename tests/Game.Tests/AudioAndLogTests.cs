@@ -8,9 +8,10 @@ public class AudioAndLogTests : GameTest
     {
         Assert.Contains("♪ Music (loop, volume 0.50)", Log.ToString());
         Run("click Settings", "slide SFXVolume 0.5", "slide MusicVolume 0.2", "click Back");
-        Assert.Equal(0.2f, Object.FindFirstObjectByType<AudioManager>().transform.Find("Music").GetComponent<AudioSource>().volume);
+        var music = Object.FindFirstObjectByType<AudioManager>().transform.Find("Music").GetComponent<AudioSource>();
+        Assert.Equal(0.2f, music.volume);
         AudioManager.PlayMusic(SoundType.Music);
-        Assert.Equal(0.2f, Object.FindFirstObjectByType<AudioManager>().transform.Find("Music").GetComponent<AudioSource>().volume);
+        Assert.Equal(0.2f, music.volume);
 
         Play();
         Run("press leftButton");
