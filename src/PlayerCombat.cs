@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.InputSystem;
 
-// Player.md: "ВРЕМЕННО: без Animator — base-атаки через MonoBehaviour fallback"
+// ВРЕМЕННО: без Animator — base-атаки через MonoBehaviour fallback
 
 /// <summary>
 /// Боевая система игрока.

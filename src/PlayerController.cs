@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.InputSystem;
 
-// Player.md §9: "ВРЕМЕННО: без Animator — базовая версия через Rigidbody movement"
+// ВРЕМЕННО: без Animator — базовая версия через Rigidbody movement
 
 /// <summary>
 /// Движение и уклонение. Скорость зависит от модуля ноги.
