@@ -49,8 +49,8 @@ public class HUDController : MonoBehaviour
             moduleRejection.OnArmRejectionChanged += UpdateArmRejection;
             moduleRejection.OnLegRejectionChanged += UpdateLegRejection;
 
-            UpdateArmRejection(0f, 100f);
-            UpdateLegRejection(0f, 100f);
+            UpdateArmRejection(0f, ModuleRejection.MaxRejection);
+            UpdateLegRejection(0f, ModuleRejection.MaxRejection);
         }
 
         if (playerBody != null)

@@ -126,7 +126,7 @@ public class PlayerCombat : MonoBehaviour
         comboStep = (comboStep % maxCombo) + 1;
         lastAttackTime = now;
 
-        bool armRejected = rejection != null && rejection.ArmRejection >= 100f;
+        bool armRejected = rejection != null && rejection.ArmRejection >= ModuleRejection.MaxRejection;
         PerformArmAttack(armRejected);
     }
 
@@ -168,7 +168,7 @@ public class PlayerCombat : MonoBehaviour
         ModuleData leg = playerBody.equippedLeg;
         if (leg == null) return;
 
-        bool legRejected = rejection != null && rejection.LegRejection >= 100f;
+        bool legRejected = rejection != null && rejection.LegRejection >= ModuleRejection.MaxRejection;
         float dmg        = legRejected ? leg.attackDamage * 0.1f : leg.attackDamage;
         float dodgeRange = leg.attackRange > 0 ? leg.attackRange : legAttackRadius;
 
