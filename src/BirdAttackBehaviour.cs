@@ -122,8 +122,7 @@ public class BirdAttackBehaviour : EnemyAttackBehaviour
     private bool TickTakeoff()
     {
         float t = Mathf.Clamp01(phaseTimer / takeoffDuration);
-        Vector3 pos = Vector3.Lerp(startPos, peakPos, t);
-        transform.position = pos;
+        transform.position = Vector3.Lerp(startPos, peakPos, t);
 
         if (t >= 1f)
         {

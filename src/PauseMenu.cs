@@ -139,7 +139,7 @@ public class PauseMenu : MonoBehaviour
                     {
                         var iconImage = iconTransform.GetComponent<Image>();
                         if (iconImage != null)
-                            iconImage.sprite = captured.icon != null ? captured.icon : null;
+                            iconImage.sprite = captured.icon;
 
                         iconTransform.gameObject.SetActive(captured.icon != null);
                     }

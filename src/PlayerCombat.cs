@@ -202,8 +202,7 @@ public class PlayerCombat : MonoBehaviour
         {
             if (hit.TryGetComponent(out IDamageable target) && target.IsAlive)
             {
-                GameObject hitObj = hit.gameObject;
-                Vector3 dir = hitObj.transform.position - transform.position;
+                Vector3 dir = hit.transform.position - transform.position;
                 dir.y = 0;
                 dir = dir.normalized;
                 target.TakeDamage(damage, dir, type);

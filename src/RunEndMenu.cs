@@ -101,17 +101,16 @@ public class RunEndMenu : MonoBehaviour
         if (container == null || moduleButtonPrefab == null)
             return;
 
-        ModuleData captured = module;
         GameObject btn = Instantiate(moduleButtonPrefab, container);
 
         Text label = btn.GetComponentInChildren<Text>();
-        if (label != null) label.text = captured.moduleName;
+        if (label != null) label.text = module.moduleName;
 
         Transform iconTf = btn.transform.Find("Icon");
         if (iconTf != null)
         {
             Image img = iconTf.GetComponent<Image>();
-            if (img != null && captured.icon != null) img.sprite = captured.icon;
+            if (img != null && module.icon != null) img.sprite = module.icon;
         }
 
         Button button = btn.GetComponent<Button>();
@@ -121,12 +120,12 @@ public class RunEndMenu : MonoBehaviour
             {
                 if (isArm)
                 {
-                    selectedArm = captured;
+                    selectedArm = module;
                     SetHighlight(armContainer, btn, ref highlightedArmBtn);
                 }
                 else
                 {
-                    selectedLeg = captured;
+                    selectedLeg = module;
                     SetHighlight(legContainer, btn, ref highlightedLegBtn);
                 }
                 UpdateStatus();
