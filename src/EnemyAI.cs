@@ -289,11 +289,11 @@ public class EnemyAI : MonoBehaviour
             target.gameObject.activeInHierarchy)
             return;
 
-        var collider = Physics.OverlapSphere(transform.position, data.detectionRange, playerLayer);
+        var colliders = Physics.OverlapSphere(transform.position, data.detectionRange, playerLayer);
 
         float closestDist = float.MaxValue;
         target = null;
-        foreach (var c in collider)
+        foreach (var c in colliders)
         {
             float d = Vector3.Distance(transform.position, GetIdlePoint(c.transform));
             if (d < closestDist)

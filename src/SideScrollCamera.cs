@@ -61,14 +61,14 @@ public class SideScrollCamera : MonoBehaviour
             + offset.x
             + currentLookAheadX;
 
-        float bound = Mathf.Lerp(
+        float smoothedX = Mathf.Lerp(
             transform.position.x,
             rawX,
             smoothSpeed * Time.deltaTime);
 
 
         transform.position = new Vector3(
-            bound,
+            smoothedX,
             offset.y,
             offset.z);
 
